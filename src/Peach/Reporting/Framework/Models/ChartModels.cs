@@ -60,7 +60,7 @@ namespace Peach.Reporting.Framework.Models
         /// Calls that give only title and type match the first constructor, which leaves width
         /// null.
         /// </summary>
-        public ChartModel(string _title, string type, bool showLegend = false, int? _width = null)
+        public ChartModel(string _title, string type, bool showLegend, int? _width)
         {
             _type = type;
             _showLegend = showLegend;
