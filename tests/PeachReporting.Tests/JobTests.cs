@@ -135,6 +135,9 @@ namespace PeachReporting.Tests
             Assert.Contains("<h2>Sample Sales</h2>", page);
             Assert.Contains("<div>Region : North</div>", page);
             Assert.Contains("<div>From : 2025/01/01</div>", page);
+
+            page = await factory.CreateClient().GetStringAsync("/Reports/ReportHeader?ReportName=Sample%20Sales");
+            Assert.DoesNotContain("<div>", page);
         }
 
         [Fact]

@@ -9,7 +9,7 @@ namespace PeachReporting.Core
         /// <summary>
         /// Parsed on every read; a null FilterData gives null, and malformed JSON throws.
         /// </summary>
-        public string[] Filter { get { return JsonConvert.DeserializeObject<string[]>(FilterData); } }
+        public string[] Filter { get { return FilterData == null ? null : JsonConvert.DeserializeObject<string[]>(FilterData); } }
         public string ReportName { get; set; }
         public string FilterData { get; set; }
         public string CompanyId { get; set; }
