@@ -13,6 +13,7 @@ namespace PeachReporting.Tests
         public class Row
         {
             public DateTime OrderDate { get; set; }
+            public int? Rank { get; set; }
         }
 
         static List<object> Rows(params int[] days) => days.Select(d => (object)new Row { OrderDate = new DateTime(2026, 1, d) }).ToList();
@@ -29,6 +30,13 @@ namespace PeachReporting.Tests
         public void SortsDescending()
         {
             Assert.Equal(new[] { 3, 2, 1 }, Days(Test.SortList(Rows(2, 3, 1), "OrderDate", false)));
+        }
+
+        [Fact]
+        public void SortsNullsFirst()
+        {
+            var rows = new int?[] { 2, null, 1, 3 }.Select(x => (object)new Row { Rank = x }).ToList();
+            Assert.Equal(new int?[] { null, 1, 2, 3 }, Test.SortList(rows, "Rank", true).Select(x => ((Row)x).Rank));
         }
 
         [Fact]

@@ -28,8 +28,8 @@ namespace PeachReportingFramework.Controllers
                 // Descending order swaps the operands rather than negating the result.
                 var left = asc ? propInfo.GetValue(a, null) : propInfo.GetValue(b, null);
                 var right = asc ? propInfo.GetValue(b, null) : propInfo.GetValue(a, null);
-                // A null or non-comparable left value compares as equal.
-                return left is IComparable aa ? aa.CompareTo(right) : 0;
+                // A null sorts first; values that are not comparable compare as equal.
+                return left is IComparable aa ? aa.CompareTo(right) : right is IComparable bb ? -bb.CompareTo(left) : 0;
             };
             dataSource.Sort(comparison);
             return dataSource;
