@@ -37,6 +37,7 @@ namespace PeachReportingFramework.Controllers
     public class ReportsController : Controller
     {
         public static System.Collections.Generic.List<PeachReporting.Core.Report> Reports = new System.Collections.Generic.List<PeachReporting.Core.Report>();
+        static readonly object ReportsLock = new object();
         readonly IWebHostEnvironment _webHostEnvironment;
         private IRazorViewEngine _viewEngine;
         private ITempDataProvider _tempDataProvider;
@@ -53,50 +54,54 @@ namespace PeachReportingFramework.Controllers
             _tempDataProvider = tempDataProvider;
             _serviceProvider = serviceProvider;
 
-            if (!Reports.Any())
+            // One constructor at a time fills the shared list; the others wait and find it full.
+            lock (ReportsLock)
             {
-                Reports = new System.Collections.Generic.List<PeachReporting.Core.Report>();
-
-                System.Collections.Generic.List<System.Type> reports = new System.Collections.Generic.List<System.Type>();
-
-                foreach (var s in AppDomain.CurrentDomain.GetAssemblies())
+                if (!Reports.Any())
                 {
-                    try
+                    Reports = new System.Collections.Generic.List<PeachReporting.Core.Report>();
+
+                    System.Collections.Generic.List<System.Type> reports = new System.Collections.Generic.List<System.Type>();
+
+                    foreach (var s in AppDomain.CurrentDomain.GetAssemblies())
                     {
-                        var exps = s.GetTypes().Where(x => typeof(ReportData).IsAssignableFrom(x) && !x.IsInterface && !x.IsAbstract).ToList();
-                        if (exps.Any())
+                        try
                         {
-                            reports.AddRange(exps);
+                            var exps = s.GetTypes().Where(x => typeof(ReportData).IsAssignableFrom(x) && !x.IsInterface && !x.IsAbstract).ToList();
+                            if (exps.Any())
+                            {
+                                reports.AddRange(exps);
+                            }
+                        }
+                        catch (Exception) { }
+                    }
+
+                    var file = _webHostEnvironment.ContentRootPath + "/ExcludedReports.txt";
+                    if (System.IO.File.Exists(file))
+                    {
+                        var lines = System.IO.File.ReadAllLines(file);
+                        foreach (var line in lines)
+                        {
+                            var type = reports.FirstOrDefault(x => x.FullName == line);
+                            reports.Remove(type);
                         }
                     }
-                    catch (Exception) { }
-                }
 
-                var file = _webHostEnvironment.ContentRootPath + "/ExcludedReports.txt";
-                if (System.IO.File.Exists(file))
-                {
-                    var lines = System.IO.File.ReadAllLines(file);
-                    foreach (var line in lines)
+
+                    foreach (var type in reports)
                     {
-                        var type = reports.FirstOrDefault(x => x.FullName == line);
-                        reports.Remove(type);
-                    }
-                }
+                        var d = (ActivatorUtilities.CreateInstance(_serviceProvider, type));
+                        Reports.Add(new PeachReporting.Core.Report((ReportData)d, type));
+                        var viewname = ((ReportData)d).ReportName + ".cshtml";
+                        var resourcename = d.GetType().Assembly.GetManifestResourceNames().FirstOrDefault(x => x.Contains(viewname));
 
-
-                foreach (var type in reports)
-                {
-                    var d = (ActivatorUtilities.CreateInstance(_serviceProvider, type));
-                    Reports.Add(new PeachReporting.Core.Report((ReportData)d, type));
-                    var viewname = ((ReportData)d).ReportName + ".cshtml";
-                    var resourcename = d.GetType().Assembly.GetManifestResourceNames().FirstOrDefault(x => x.Contains(viewname));
-
-                    if (resourcename != null)
-                    {
-                        var resourcestream = (d.GetType().Assembly.GetManifestResourceStream(resourcename));
-                        var reader = new StreamReader(resourcestream);
-                        var text = reader.ReadToEnd();
-                        System.IO.File.WriteAllText(_webHostEnvironment.ContentRootPath + "/Views/Reports/" + viewname, text);
+                        if (resourcename != null)
+                        {
+                            var resourcestream = (d.GetType().Assembly.GetManifestResourceStream(resourcename));
+                            var reader = new StreamReader(resourcestream);
+                            var text = reader.ReadToEnd();
+                            System.IO.File.WriteAllText(_webHostEnvironment.ContentRootPath + "/Views/Reports/" + viewname, text);
+                        }
                     }
                 }
             }
