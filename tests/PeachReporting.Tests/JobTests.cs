@@ -98,6 +98,20 @@ namespace PeachReporting.Tests
         }
 
         [Fact]
+        public async Task ExcelSheetTakesAViewWithoutTopLevelTableAndAnArrayFilterWithoutText()
+        {
+            var client = factory.CreateClient();
+            await client.GetStringAsync("/Reports/ViewReport?report=PeachReporting.Tests.RestrictedReport&name=Restricted");
+            foreach (var query in new[] { "", "?Cities=1" })
+            {
+                using var excel = new ExcelPackage(new MemoryStream(await client.GetByteArrayAsync("/Reports/GetCSV" + query)));
+                var sheet = excel.Workbook.Worksheets.First();
+                Assert.Equal(query == "" ? "" : "Cities", sheet.Cells[2, 7].Text);
+                Assert.Equal("Zürich", sheet.Cells[query == "" ? 4 : 5, 1].Text);
+            }
+        }
+
+        [Fact]
         public async Task PdfDownloadAndInlineArePdfs()
         {
             var (client, _) = await OpenReport();

@@ -262,7 +262,7 @@ namespace PeachReportingFramework.Controllers
 
             HtmlAgilityPack.HtmlDocument doc = new HtmlAgilityPack.HtmlDocument();
             doc.LoadHtml(renderedview);
-            var mainTable = doc.DocumentNode.ChildNodes.FirstOrDefault(x => x.Name == "table").ChildNodes.Where(x => x.Name == "thead" || x.Name == "tbody" || x.Name == "tfoot").SelectMany(x => x.ChildNodes.Where(y => y.Name != "#text"));
+            var mainTable = doc.DocumentNode.ChildNodes.FirstOrDefault(x => x.Name == "table")?.ChildNodes.Where(x => x.Name == "thead" || x.Name == "tbody" || x.Name == "tfoot").SelectMany(x => x.ChildNodes.Where(y => y.Name != "#text"));
 
 
             ExcelPackage excel = new ExcelPackage();
@@ -305,7 +305,7 @@ namespace PeachReportingFramework.Controllers
                             {
                                 n += int.Parse(att.Value) - 1;
                             }
-                            workSheet.Cells[row, i + 1 + n].Value = trs[i].InnerText.Replace("\r\n", "").TrimStart().TrimEnd();
+                            workSheet.Cells[row, i + 1 + n].Value = HtmlEntity.DeEntitize(trs[i].InnerText).Replace("\r\n", "").TrimStart().TrimEnd();
                             if (section.ParentNode.Name == "thead" || section.ParentNode.Name == "tfoot")
                             {
                                 workSheet.Cells[row, i + 1 + n].Style.Font.Bold = true;
@@ -317,7 +317,7 @@ namespace PeachReportingFramework.Controllers
                 }
                 else
                 {
-                    var split = node.InnerText.Split("\r\n", StringSplitOptions.RemoveEmptyEntries);
+                    var split = HtmlEntity.DeEntitize(node.InnerText).Split("\r\n", StringSplitOptions.RemoveEmptyEntries);
                     foreach (var item in split)
                     {
                         if (item.Trim().Length > 1)
@@ -505,7 +505,7 @@ namespace PeachReportingFramework.Controllers
                     var test = val.Select(x => int.Parse(x)).ToArray();
                     item.SetValue(modclass, test);
                     var tester = modclass.GetTextFromValue(item.Name);
-                    if (!string.IsNullOrEmpty(tester)) return " : " + tester;
+                    return string.IsNullOrEmpty(tester) ? "" : " : " + tester;
                 }
             }
             if (item.PropertyType == typeof(DateTime))
