@@ -98,7 +98,7 @@ namespace PeachReportingFramework.Controllers
                         if (resourcename != null)
                         {
                             var resourcestream = (d.GetType().Assembly.GetManifestResourceStream(resourcename));
-                            var reader = new StreamReader(resourcestream);
+                            using var reader = new StreamReader(resourcestream);
                             var text = reader.ReadToEnd();
                             System.IO.File.WriteAllText(_webHostEnvironment.ContentRootPath + "/Views/Reports/" + viewname, text);
                         }
@@ -265,7 +265,7 @@ namespace PeachReportingFramework.Controllers
             var mainTable = doc.DocumentNode.ChildNodes.FirstOrDefault(x => x.Name == "table")?.ChildNodes.Where(x => x.Name == "thead" || x.Name == "tbody" || x.Name == "tfoot").SelectMany(x => x.ChildNodes.Where(y => y.Name != "#text"));
 
 
-            ExcelPackage excel = new ExcelPackage();
+            using ExcelPackage excel = new ExcelPackage();
             int row = 2;
             var workSheet = excel.Workbook.Worksheets.Add("Page 1");
 
@@ -300,16 +300,16 @@ namespace PeachReportingFramework.Controllers
                         int n = 0;
                         for (int i = 0; i < trs.Length; i++)
                         {
-                            var att = trs[i].Attributes["colspan"];
-                            if (att != null)
-                            {
-                                n += int.Parse(att.Value) - 1;
-                            }
                             workSheet.Cells[row, i + 1 + n].Value = HtmlEntity.DeEntitize(trs[i].InnerText).Replace("\r\n", "").TrimStart().TrimEnd();
                             if (section.ParentNode.Name == "thead" || section.ParentNode.Name == "tfoot")
                             {
                                 workSheet.Cells[row, i + 1 + n].Style.Font.Bold = true;
                                 workSheet.Cells[row, i + 1 + n].Style.Border.Top.Style = ExcelBorderStyle.Medium;
+                            }
+                            var att = trs[i].Attributes["colspan"];
+                            if (att != null)
+                            {
+                                n += int.Parse(att.Value) - 1;
                             }
                         }
                         row++;
