@@ -211,9 +211,9 @@ namespace PeachReportingFramework.Controllers
             return View();
         }
 
-        private PeachReporting.Core.ReportData GetReport(string asemblyName)
+        private PeachReporting.Core.ReportData GetReport(string assemblyName)
         {
-            var report = Reports.FirstOrDefault(x => x.AssemblyName == asemblyName);
+            var report = Reports.FirstOrDefault(x => x.AssemblyName == assemblyName);
             if (report != null)
             {
                 var d = (ActivatorUtilities.CreateInstance(_serviceProvider, report.type));
@@ -294,19 +294,19 @@ namespace PeachReportingFramework.Controllers
                 row++;
                 if (node.Name == "table")
                 {
-                    foreach (var section in node.ChildNodes.Where(x => x.Name == "thead" || x.Name == "tbody" || x.Name == "tfoot").SelectMany(x => x.ChildNodes.Where(y => y.Name != "#text")))
+                    foreach (var tableRow in node.ChildNodes.Where(x => x.Name == "thead" || x.Name == "tbody" || x.Name == "tfoot").SelectMany(x => x.ChildNodes.Where(y => y.Name != "#text")))
                     {
-                        var trs = section.ChildNodes.Where(x => x.Name != "#text").ToArray();
+                        var cells = tableRow.ChildNodes.Where(x => x.Name != "#text").ToArray();
                         int n = 0;
-                        for (int i = 0; i < trs.Length; i++)
+                        for (int i = 0; i < cells.Length; i++)
                         {
-                            workSheet.Cells[row, i + 1 + n].Value = HtmlEntity.DeEntitize(trs[i].InnerText).Replace("\r\n", "").TrimStart().TrimEnd();
-                            if (section.ParentNode.Name == "thead" || section.ParentNode.Name == "tfoot")
+                            workSheet.Cells[row, i + 1 + n].Value = HtmlEntity.DeEntitize(cells[i].InnerText).Replace("\r\n", "").TrimStart().TrimEnd();
+                            if (tableRow.ParentNode.Name == "thead" || tableRow.ParentNode.Name == "tfoot")
                             {
                                 workSheet.Cells[row, i + 1 + n].Style.Font.Bold = true;
                                 workSheet.Cells[row, i + 1 + n].Style.Border.Top.Style = ExcelBorderStyle.Medium;
                             }
-                            var att = trs[i].Attributes["colspan"];
+                            var att = cells[i].Attributes["colspan"];
                             if (att != null)
                             {
                                 n += int.Parse(att.Value) - 1;
@@ -499,13 +499,13 @@ namespace PeachReportingFramework.Controllers
         {
             if (item.GetCustomAttributes(typeof(DropdownAttribute), false).OfType<DropdownAttribute>().FirstOrDefault() != null)
             {
-                string temp = item.PropertyType.ToString();
-                if (temp.Contains("[]"))
+                string typeName = item.PropertyType.ToString();
+                if (typeName.Contains("[]"))
                 {
-                    var test = val.Select(x => int.Parse(x)).ToArray();
-                    item.SetValue(modclass, test);
-                    var tester = modclass.GetTextFromValue(item.Name);
-                    return string.IsNullOrEmpty(tester) ? "" : " : " + tester;
+                    var values = val.Select(x => int.Parse(x)).ToArray();
+                    item.SetValue(modclass, values);
+                    var text = modclass.GetTextFromValue(item.Name);
+                    return string.IsNullOrEmpty(text) ? "" : " : " + text;
                 }
             }
             if (item.PropertyType == typeof(DateTime))
@@ -577,7 +577,7 @@ namespace PeachReportingFramework.Controllers
             }
             object origClass = modclass.GetData();
             Type objType = origClass.GetType();
-            var baseClas = ((IEnumerable<object>)origClass);
+            var rows = ((IEnumerable<object>)origClass);
             if (OrderProperty != null && OrderProperty != "-1")
             {
                 switch (OrderType)
@@ -585,16 +585,16 @@ namespace PeachReportingFramework.Controllers
                     case "-1":
                         break;
                     case "1":
-                        origClass = Test.SortList<object>(baseClas.ToList(), OrderProperty, true);
+                        origClass = Test.SortList<object>(rows.ToList(), OrderProperty, true);
                         break;
                     case "2":
-                        origClass = Test.SortList<object>(baseClas.ToList(), OrderProperty, false);
+                        origClass = Test.SortList<object>(rows.ToList(), OrderProperty, false);
                         break;
                 }
             }
-            Type test = objType.GetGenericArguments()[0];
+            Type elementType = objType.GetGenericArguments()[0];
             MethodInfo castMethod = typeof(System.Linq.Enumerable).GetMethod("Cast")
-                                                     .MakeGenericMethod(test);
+                                                     .MakeGenericMethod(elementType);
             origClass = castMethod.Invoke(null, new[] { origClass }); // Casts back to the original element type
 
             ViewData["ReportName"] = modclass.ReportName;
