@@ -96,7 +96,7 @@ namespace PeachReporting.Core
 
             foreach (PropertyInfo info in Data.GetType().GetProperties())
             {
-                string DisplayName = (string)info.GetCustomAttributes(typeof(System.ComponentModel.DisplayNameAttribute), false)
+                string DisplayName = info.GetCustomAttributes(typeof(System.ComponentModel.DisplayNameAttribute), false)
                     .OfType<System.ComponentModel.DisplayNameAttribute>()
                     .FirstOrDefault()?.DisplayName;
 
@@ -122,11 +122,11 @@ namespace PeachReporting.Core
                 // not read here.
                 bool OrderableAttr = info.GetCustomAttributes(typeof(OrderableAttribute), false)
                     .OfType<OrderableAttribute>()
-                    .FirstOrDefault() != null ? true : false;
+                    .FirstOrDefault() != null;
 
                 // Any attribute of this type counts, without the OfType filter used elsewhere.
                 bool FilterableAttr = info.GetCustomAttributes(typeof(FilterableAttribute), false)
-                    .FirstOrDefault() != null ? true : false;
+                    .FirstOrDefault() != null;
 
                 // DropDown and MultiDropdown are always set to true or false here, never null,
                 // despite their nullable type.

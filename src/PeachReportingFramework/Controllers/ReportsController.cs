@@ -90,14 +90,14 @@ namespace PeachReportingFramework.Controllers
 
                     foreach (var type in reports)
                     {
-                        var d = (ActivatorUtilities.CreateInstance(_serviceProvider, type));
-                        Reports.Add(new PeachReporting.Core.Report((ReportData)d, type));
-                        var viewname = ((ReportData)d).ReportName + ".cshtml";
+                        var d = (ReportData)ActivatorUtilities.CreateInstance(_serviceProvider, type);
+                        Reports.Add(new PeachReporting.Core.Report(d, type));
+                        var viewname = d.ReportName + ".cshtml";
                         var resourcename = d.GetType().Assembly.GetManifestResourceNames().FirstOrDefault(x => x.Contains(viewname));
 
                         if (resourcename != null)
                         {
-                            var resourcestream = (d.GetType().Assembly.GetManifestResourceStream(resourcename));
+                            var resourcestream = d.GetType().Assembly.GetManifestResourceStream(resourcename);
                             using var reader = new StreamReader(resourcestream);
                             var text = reader.ReadToEnd();
                             System.IO.File.WriteAllText(_webHostEnvironment.ContentRootPath + "/Views/Reports/" + viewname, text);
@@ -189,7 +189,7 @@ namespace PeachReportingFramework.Controllers
             var reportList = Reports.ToArray();
             foreach (var access in reportAccess)
             {
-                IReportAccessProvider provider = (IReportAccessProvider)(ActivatorUtilities.CreateInstance(_serviceProvider, access));
+                IReportAccessProvider provider = (IReportAccessProvider)ActivatorUtilities.CreateInstance(_serviceProvider, access);
                 reportList = provider.Validate(reportList);
             }
 
@@ -216,8 +216,7 @@ namespace PeachReportingFramework.Controllers
             var report = Reports.FirstOrDefault(x => x.AssemblyName == assemblyName);
             if (report != null)
             {
-                var d = (ActivatorUtilities.CreateInstance(_serviceProvider, report.type));
-                return (ReportData)d;
+                return (ReportData)ActivatorUtilities.CreateInstance(_serviceProvider, report.type);
             }
             return null;
         }
@@ -225,13 +224,11 @@ namespace PeachReportingFramework.Controllers
         [HttpGet]
         public JsonResult GetDynamicData(string FieldName, string Value)
         {
-            System.Collections.Generic.Dictionary<string, string> filters = new System.Collections.Generic.Dictionary<string, string>();
-            filters = JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, string>>(httpContextAccessor.HttpContext.Session.GetString("ReportFilters"));
+            var filters = JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, string>>(httpContextAccessor.HttpContext.Session.GetString("ReportFilters"));
             filters[FieldName] = Value;
             httpContextAccessor.HttpContext.Session.SetString("ReportFilters", JsonConvert.SerializeObject(filters));
-            ReportData reportdata = GetReport(this.HttpContext.Session.GetString("ReportDataType"));
-            var modclass = reportdata;
-            foreach (var item in modclass.GetType().GetProperties().ToArray())
+            ReportData modclass = GetReport(this.HttpContext.Session.GetString("ReportDataType"));
+            foreach (var item in modclass.GetType().GetProperties())
             {
                 if (filters.ContainsKey(item.Name))
                 {
@@ -239,9 +236,7 @@ namespace PeachReportingFramework.Controllers
                 }
             }
 
-            object test = modclass.GetDynamicData(FieldName, Value);
-
-            return Json(test);
+            return Json(modclass.GetDynamicData(FieldName, Value));
         }
 
         [HttpGet]
@@ -538,7 +533,7 @@ namespace PeachReportingFramework.Controllers
             }
             else if (item.PropertyType == typeof(bool))
             {
-                item.SetValue(modclass, val.FirstOrDefault() == "on" ? true : false);
+                item.SetValue(modclass, val.FirstOrDefault() == "on");
             }
             else
             {
@@ -557,7 +552,7 @@ namespace PeachReportingFramework.Controllers
 
             Filters = new System.Collections.Generic.List<string>();
 
-            foreach (var item in modclass.GetType().GetProperties().ToArray())
+            foreach (var item in modclass.GetType().GetProperties())
             {
                 StringValues val = Request.Query[item.Name];
                 string displaydata = item.GetCustomAttributes(typeof(DisplayNameAttribute), false).OfType<DisplayNameAttribute>().FirstOrDefault()?.DisplayName;
