@@ -36,7 +36,7 @@ namespace PeachReportingFramework.Controllers
 {
     public class ReportsController : Controller
     {
-        public static System.Collections.Generic.List<PeachReporting.Core.Report> Reports = new System.Collections.Generic.List<PeachReporting.Core.Report>();
+        public static List<Report> Reports = new List<Report>();
         static readonly object ReportsLock = new object();
         readonly IWebHostEnvironment _webHostEnvironment;
         private IRazorViewEngine _viewEngine;
@@ -59,9 +59,9 @@ namespace PeachReportingFramework.Controllers
             {
                 if (!Reports.Any())
                 {
-                    Reports = new System.Collections.Generic.List<PeachReporting.Core.Report>();
+                    Reports = new List<Report>();
 
-                    System.Collections.Generic.List<System.Type> reports = new System.Collections.Generic.List<System.Type>();
+                    List<Type> reports = new List<Type>();
 
                     foreach (var s in AppDomain.CurrentDomain.GetAssemblies())
                     {
@@ -91,7 +91,7 @@ namespace PeachReportingFramework.Controllers
                     foreach (var type in reports)
                     {
                         var d = (ReportData)ActivatorUtilities.CreateInstance(_serviceProvider, type);
-                        Reports.Add(new PeachReporting.Core.Report(d, type));
+                        Reports.Add(new Report(d, type));
                         var viewname = d.ReportName + ".cshtml";
                         var resourcename = d.GetType().Assembly.GetManifestResourceNames().FirstOrDefault(x => x.Contains(viewname));
 
@@ -172,7 +172,7 @@ namespace PeachReportingFramework.Controllers
         /// <returns></returns>
         public ActionResult Index()
         {
-            var reportAccess = new System.Collections.Generic.List<System.Type>();
+            var reportAccess = new List<Type>();
             foreach (var s in AppDomain.CurrentDomain.GetAssemblies())
             {
                 try
@@ -207,11 +207,11 @@ namespace PeachReportingFramework.Controllers
             ReportData reportdata = GetReport(report);
 
             ViewBag.Type = new ReportDataContainer() { Data = reportdata };
-            httpContextAccessor.HttpContext.Session.SetString("ReportFilters", JsonConvert.SerializeObject(new System.Collections.Generic.Dictionary<string, string>()));
+            httpContextAccessor.HttpContext.Session.SetString("ReportFilters", JsonConvert.SerializeObject(new Dictionary<string, string>()));
             return View();
         }
 
-        private PeachReporting.Core.ReportData GetReport(string assemblyName)
+        private ReportData GetReport(string assemblyName)
         {
             var report = Reports.FirstOrDefault(x => x.AssemblyName == assemblyName);
             if (report != null)
@@ -224,7 +224,7 @@ namespace PeachReportingFramework.Controllers
         [HttpGet]
         public JsonResult GetDynamicData(string FieldName, string Value)
         {
-            var filters = JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, string>>(httpContextAccessor.HttpContext.Session.GetString("ReportFilters"));
+            var filters = JsonConvert.DeserializeObject<Dictionary<string, string>>(httpContextAccessor.HttpContext.Session.GetString("ReportFilters"));
             filters[FieldName] = Value;
             httpContextAccessor.HttpContext.Session.SetString("ReportFilters", JsonConvert.SerializeObject(filters));
             ReportData modclass = GetReport(this.HttpContext.Session.GetString("ReportDataType"));
@@ -431,7 +431,7 @@ namespace PeachReportingFramework.Controllers
                 PageMargins = new Rotativa.AspNetCore.Options.Margins(modclass.ShowHeader ? 35 : 10, 5, 10, 5),
                 CustomSwitches = footer,
                 MinimumFontSize = 10,
-                PageOrientation = modclass._Orientation == PeachReporting.Core.ReportOrientation.Portrait ? Rotativa.AspNetCore.Options.Orientation.Portrait : Rotativa.AspNetCore.Options.Orientation.Landscape,
+                PageOrientation = modclass._Orientation == ReportOrientation.Portrait ? Rotativa.AspNetCore.Options.Orientation.Portrait : Rotativa.AspNetCore.Options.Orientation.Landscape,
             };
             var byteArray = await generatedreport.BuildFile(ControllerContext);
             return File(byteArray, "application/pdf", modclass.ReportTitle + ".pdf");
@@ -476,7 +476,7 @@ namespace PeachReportingFramework.Controllers
                 PageMargins = new Rotativa.AspNetCore.Options.Margins(modclass.ShowHeader ? 35 : 10, 5, 10, 5),
                 CustomSwitches = "--no-stop-slow-scripts --javascript-delay 500 " + footer,
                 MinimumFontSize = 10,
-                PageOrientation = modclass._Orientation == PeachReporting.Core.ReportOrientation.Portrait ? Rotativa.AspNetCore.Options.Orientation.Portrait : Rotativa.AspNetCore.Options.Orientation.Landscape,
+                PageOrientation = modclass._Orientation == ReportOrientation.Portrait ? Rotativa.AspNetCore.Options.Orientation.Portrait : Rotativa.AspNetCore.Options.Orientation.Landscape,
             };
             return generatedreport;
         }
@@ -543,14 +543,14 @@ namespace PeachReportingFramework.Controllers
             return "";
         }
 
-        object _processData(HttpRequest Request, out ReportData modclass, out System.Collections.Generic.List<string> Filters)
+        object _processData(HttpRequest Request, out ReportData modclass, out List<string> Filters)
         {
             string OrderProperty = Request.Query["orderProperty"].FirstOrDefault();
             string OrderType = Request.Query["orderType"].FirstOrDefault();
             modclass = GetReport(httpContextAccessor.HttpContext.Session.GetString("ReportDataType"));
 
 
-            Filters = new System.Collections.Generic.List<string>();
+            Filters = new List<string>();
 
             foreach (var item in modclass.GetType().GetProperties())
             {
@@ -588,7 +588,7 @@ namespace PeachReportingFramework.Controllers
                 }
             }
             Type elementType = objType.GetGenericArguments()[0];
-            MethodInfo castMethod = typeof(System.Linq.Enumerable).GetMethod("Cast")
+            MethodInfo castMethod = typeof(Enumerable).GetMethod("Cast")
                                                      .MakeGenericMethod(elementType);
             origClass = castMethod.Invoke(null, new[] { origClass }); // Casts back to the original element type
 
